@@ -1,0 +1,12 @@
+namespace OneApp.IGCCNext.CoreLibrary.CLI.Logging
+{
+    enum LogLevel
+    {
+        Trace,
+        Debug,
+        Info,
+        Warning,
+        Error,
+        Fatal
+    }
+}
