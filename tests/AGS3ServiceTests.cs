@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using AGS;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan;
@@ -115,6 +116,32 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.Tests
             JObject again = Invoke("RestoreOptimization", game1);
             Assert.True((bool)again["Success"]);
             Assert.NotEqual(0, (int)again["ErrorCode"]);
+        }
+
+        /// <summary>
+        /// An AGS library that fails to hand out its native object
+        /// </summary>
+        private class FailingInstanceManager : IAGSInstanceManager
+        {
+            public IAGS GetAgsObject(string callFromApp)
+            {
+                throw new InvalidOperationException("AGS is not available");
+            }
+
+            public bool IsError(IntPtr code)
+            {
+                return code < 0;
+            }
+        }
+
+        [Fact]
+        public void IsOptimizationActive_FailsWhenAGSThrows()
+        {
+            string request = "{\"BridgeType\":\"AGS_IGLOO_BridgeType_IsOptimizationActive\",\"Games\":[{\"TitleId\":1}]}";
+            JObject answer = JObject.Parse(new AGS3Service(new FailingInstanceManager()).Invoke(request));
+
+            Assert.False((bool)answer["Success"]);
+            Assert.Equal("AGS is not available", (string)answer["ErrorMessage"]);
         }
 
         [Fact]

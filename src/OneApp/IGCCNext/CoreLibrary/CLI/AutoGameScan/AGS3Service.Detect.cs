@@ -14,11 +14,12 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
         private IGLOOReturnStatus DetectRescanAGS3(IGLOORequestPayload requestPayload, bool bRescan)
         {
             IGLOOReturnStatus returnData = new IGLOOReturnStatus();
+            IAGS agsObj = null;
             try
             {
                 if (requestPayload != null)
                 {
-                    IAGS agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
+                    agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
 
                     if (requestPayload.OfflineInfo?.IsOffline == true)
                         InitOfflinePackage(requestPayload, agsObj);
@@ -34,6 +35,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                         {
                             LoggingService.Instance.Log(message, LogLevel.Error);
                             returnData.Success = false;
+                            agsObj?.Dispose();
                             return returnData;
                         }
                         else
@@ -53,6 +55,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
             }
             catch (Exception ex)
             {
+                agsObj?.Dispose();
                 returnData.Success = false;
                 returnData.ErrorMessage = ex.Message;
                 LoggingService.Instance.Log("DetectRescanAGS3Async", LogLevel.Error, ex);

@@ -91,6 +91,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
         private IGLOOReturnStatus ApplyRestoreSettingAGS3(IGLOORequestPayload requestPayload, bool bApply)
         {
             IGLOOReturnStatus returnData = new IGLOOReturnStatus();
+            IAGS agsObj = null;
             try
             {
                 if (requestPayload != null && requestPayload.Games != null)
@@ -99,7 +100,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                     if (currGame.TitleId == 0)
                         throw new ArgumentNullException("IGLOORequestPayload instance is not valid.");
 
-                    IAGS agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
+                    agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
 
                     if (requestPayload.OfflineInfo?.IsOffline == true)
                         InitOfflinePackage(requestPayload, agsObj);
@@ -124,6 +125,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                             var message = "ApplyRestoreSettingAGS3Async. Errorcode: " + (int)errorCode + "";
                             LoggingService.Instance.Log(message, LogLevel.Error);
                             returnData.Success = false;
+                            agsObj?.Dispose();
                             return returnData;
                         }
                         else
@@ -144,6 +146,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
             }
             catch (Exception ex)
             {
+                agsObj?.Dispose();
                 returnData.Success = false;
                 returnData.ErrorMessage = ex.Message;
                 LoggingService.Instance.Log("ApplyRestoreSettingAGS3Async", LogLevel.Error, ex);
@@ -159,6 +162,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
         private IGLOOReturnStatus StartGameRunExeAGS3(IGLOORequestPayload requestPayload, bool startGame)
         {
             IGLOOReturnStatus returnData = new IGLOOReturnStatus();
+            IAGS agsObj = null;
             try
             {
                 if (requestPayload != null && requestPayload.Games != null)
@@ -169,7 +173,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
 
                     if (startGame && currGame.TitleId > 0 || !startGame && !string.IsNullOrEmpty(currGame.EXEPath))
                     {
-                        IAGS agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
+                        agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
                         var errorCode = startGame ? agsObj.StartGame(currGame.TitleId) : agsObj.RunExternalExecutable(currGame.EXEPath, null);
                         if (!agsInstanceManager_.IsError(errorCode) && (int)errorCode != 3030 && (int)errorCode != 2031)
                         {
@@ -185,6 +189,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                             returnData.Success = false;
                             var message = "StartGameRunExeAGS3Async. Errorcode: " + (int)errorCode;
                             LoggingService.Instance.Log(message, LogLevel.Error);
+                            agsObj?.Dispose();
                             return returnData;
                         }
 
@@ -198,6 +203,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
             }
             catch (Exception ex)
             {
+                agsObj?.Dispose();
                 returnData.ErrorMessage = ex.Message;
                 LoggingService.Instance.Log("StartGameRunExeAGS3Async", LogLevel.Error, ex);
             }
@@ -219,9 +225,10 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                 GC.KeepAlive(this);
                 return returnData;
             }
+            IAGS agsObj = null;
             try
             {
-                IAGS agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
+                agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
                 foreach (var currGame in requestPayload.Games)
                 {
                     if (currGame != null && currGame.TitleId != 0)
@@ -229,7 +236,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                         var profileInfo = new IGLOOOptimizedReturnStatus();
                         profileInfo.Status = false;
 
-                        returnData.GameOptimized.Add(currGame.TitleId, profileInfo);
+                        returnData.GameOptimized[currGame.TitleId] = profileInfo;
                         IntPtr errorCode = agsObj.IsProfileActive(currGame.TitleId, 1);
 
                         if (agsInstanceManager_.IsError(errorCode))
@@ -253,6 +260,8 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
             }
             catch (Exception ex)
             {
+                agsObj?.Dispose();
+                returnData.Success = false;
                 returnData.ErrorMessage = ex.Message;
                 LoggingService.Instance.Log("IsOptimizationActiveAGS3Async", LogLevel.Error, ex);
             }
@@ -268,9 +277,10 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
         private IGLOOReturnStatus AutoUpdateAssetsAGS3(IGLOORequestPayload requestPayload)
         {
             IGLOOReturnStatus returnData = new IGLOOReturnStatus();
+            IAGS agsObj = null;
             try
             {
-                IAGS agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
+                agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
                 var errorCode = agsObj.UpdateAllAssets();
 
                 returnData.ErrorCode = (int)errorCode;
@@ -282,6 +292,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                         var message = "AutoUpdateAssetsAGS3Async. Errorcode: " + (int)errorCode + "";
                         LoggingService.Instance.Log(message, LogLevel.Error);
                         returnData.Success = false;
+                        agsObj?.Dispose();
                         return returnData;
                     }
                     else
@@ -297,6 +308,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
             }
             catch (Exception ex)
             {
+                agsObj?.Dispose();
                 returnData.ErrorMessage = ex.Message;
                 LoggingService.Instance.Log("AutoUpdateAssetsAGS3Async", LogLevel.Error, ex);
             }
@@ -311,13 +323,14 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
         private IGLOOReturnStatus EnableDisableGenericIGTAGS3(IGLOORequestPayload requestPayload, bool bEnable)
         {
             IGLOOReturnStatus returnData = new IGLOOReturnStatus();
+            IAGS agsObj = null;
 
             try
             {
                 var currGame = requestPayload.Games.FirstOrDefault();
                 if (currGame != null && currGame.TitleId > 0)
                 {
-                    IAGS agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
+                    agsObj = agsInstanceManager_.GetAgsObject(requestPayload.CallFromApp);
 
                     var errorCode = bEnable ? agsObj.EnableGenericIGT(currGame.TitleId) : agsObj.DisableGenericIGT(currGame.TitleId);
 
@@ -330,6 +343,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                             var message = "EnableDisableGenericIGTAGS3Async. Errorcode: " + (int)errorCode + "";
                             LoggingService.Instance.Log(message, LogLevel.Error);
                             returnData.Success = false;
+                            agsObj?.Dispose();
                             return returnData;
                         }
                         else
@@ -346,6 +360,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
             }
             catch (Exception ex)
             {
+                agsObj?.Dispose();
                 returnData.ErrorMessage = ex.Message;
                 LoggingService.Instance.Log("EnableDisableIGTGenericAGS3Async", LogLevel.Error, ex);
             }

@@ -36,6 +36,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.Downloads
 
                 return true;
             }
+            response?.Dispose();
             return false;
         }
     }
