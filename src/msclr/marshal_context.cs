@@ -19,8 +19,8 @@ namespace interop {
 			GC.KeepAlive(this);
 		}
 
-		protected virtual void Dispose(bool A_0) {
-			if (A_0) {
+		protected virtual void Dispose(bool disposing) {
+			if (disposing) {
 				CleanUp();
 			}
 		}

@@ -11,8 +11,8 @@ namespace msclr.interop {
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual unsafe void Dispose(bool A_0) {
-			if (A_0) {
+		protected virtual unsafe void Dispose(bool disposing) {
+			if (disposing) {
 				NativeMethods.DeleteArray(_ptr);
 				GC.KeepAlive(this);
 			} else {

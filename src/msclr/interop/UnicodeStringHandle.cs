@@ -23,7 +23,7 @@ namespace msclr.interop {
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose(bool A_0) {
+		protected virtual void Dispose(bool disposing) {
 			FreeHandle();
 		}
 
