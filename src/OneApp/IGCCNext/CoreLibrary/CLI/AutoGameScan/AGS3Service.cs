@@ -75,9 +75,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                 {
                     LoggingService.Instance.Log("Invoke", LogLevel.Error, ex);
                     returnData.Success = false;
-                    Exception innerEx = ex.InnerException;
-                    string errorMessage = ex.Message;
-                    returnData.ErrorMessage = errorMessage + innerEx;
+                    returnData.ErrorMessage = ex.Message + ex.InnerException;
                 }
             }
             var json = JsonConvert.SerializeObject(returnData);

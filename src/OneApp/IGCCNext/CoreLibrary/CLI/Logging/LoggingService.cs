@@ -19,9 +19,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.Logging
 
             if (exception != null)
             {
-                Exception innerException = exception.InnerException;
-                string exceptionMessage = exception.Message;
-                message = String.Format("{0}, exception: {1}, inner exception: {2}", message, exceptionMessage, innerException);
+                message = String.Format("{0}, exception: {1}, inner exception: {2}", message, exception.Message, exception.InnerException);
             }
 
             var level = "";
