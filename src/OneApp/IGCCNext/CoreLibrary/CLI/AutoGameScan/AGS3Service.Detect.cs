@@ -30,7 +30,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                     returnData.Success = true;
                     if (returnData.ErrorCode != 0)
                     {
-                        var message = "DetectRescanAGS3Async. Errorcode: " + (int)errorCode + "";
+                        var message = "DetectRescanAGS3Async. Errorcode: " + (int)errorCode;
                         if (agsInstanceManager_.IsError(errorCode))
                         {
                             LoggingService.Instance.Log(message, LogLevel.Error);

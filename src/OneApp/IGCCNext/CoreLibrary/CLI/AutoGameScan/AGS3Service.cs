@@ -120,7 +120,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                     {
                         if (agsInstanceManager_.IsError(errorCode))
                         {
-                            var message = "ApplyRestoreSettingAGS3Async. Errorcode: " + (int)errorCode + "";
+                            var message = "ApplyRestoreSettingAGS3Async. Errorcode: " + (int)errorCode;
                             LoggingService.Instance.Log(message, LogLevel.Error);
                             returnData.Success = false;
                             agsObj?.Dispose();
@@ -128,7 +128,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                         }
                         else
                         {
-                            var message = "ApplyRestoreSettingAGS3Async. Errorcode: " + (int)errorCode + "";
+                            var message = "ApplyRestoreSettingAGS3Async. Errorcode: " + (int)errorCode;
                             LoggingService.Instance.Log(message, LogLevel.Debug);
                         }
                     }
@@ -242,7 +242,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                             profileInfo.ErrorCode = (int)errorCode;
                             returnData.ErrorCode = (int)errorCode;
                             returnData.Success = false;
-                            var message = "IsOptimizationActiveAGS3Async. Errorcode: " + (int)errorCode + "";
+                            var message = "IsOptimizationActiveAGS3Async. Errorcode: " + (int)errorCode;
                             LoggingService.Instance.LogMessage(message, LogLevel.Error);
                         }
 
@@ -287,7 +287,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                 {
                     if (agsInstanceManager_.IsError(errorCode))
                     {
-                        var message = "AutoUpdateAssetsAGS3Async. Errorcode: " + (int)errorCode + "";
+                        var message = "AutoUpdateAssetsAGS3Async. Errorcode: " + (int)errorCode;
                         LoggingService.Instance.Log(message, LogLevel.Error);
                         returnData.Success = false;
                         agsObj?.Dispose();
@@ -295,7 +295,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                     }
                     else
                     {
-                        var message = "AutoUpdateAssetsAGS3Async. Errorcode: " + (int)errorCode + "";
+                        var message = "AutoUpdateAssetsAGS3Async. Errorcode: " + (int)errorCode;
                         LoggingService.Instance.Log(message, LogLevel.Debug);
                     }
                 }
@@ -338,7 +338,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                     {
                         if (agsInstanceManager_.IsError(errorCode))
                         {
-                            var message = "EnableDisableGenericIGTAGS3Async. Errorcode: " + (int)errorCode + "";
+                            var message = "EnableDisableGenericIGTAGS3Async. Errorcode: " + (int)errorCode;
                             LoggingService.Instance.Log(message, LogLevel.Error);
                             returnData.Success = false;
                             agsObj?.Dispose();
@@ -346,7 +346,7 @@ namespace OneApp.IGCCNext.CoreLibrary.CLI.AutoGameScan
                         }
                         else
                         {
-                            var message = "EnableDisableGenericIGTAGS3Async. Errorcode: " + (int)errorCode + "";
+                            var message = "EnableDisableGenericIGTAGS3Async. Errorcode: " + (int)errorCode;
                             LoggingService.Instance.Log(message, LogLevel.Debug);
                         }
                     }
